@@ -19,22 +19,22 @@ internal class CIniFile : IDisposable
 	//
 
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileString", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileString", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	private static extern uint GetPrivateProfileStringW(string lpAppName, string lpKeyName, string lpDefault, string lpReturnedString, uint nSize, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSection", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSection", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	private static extern uint GetPrivateProfileSectionW(string lpAppName, string lpReturnedString, uint nSize, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSectionNames", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSectionNames", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	private static extern uint GetPrivateProfileSectionNamesW(string lpReturnedString, uint nSize, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileInt", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileInt", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	private static extern uint GetPrivateProfileIntW(string lpAppName, string lpKeyName, int nDefault, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileSection", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileSection", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	private static extern uint WritePrivateProfileSectionW(string lpAppName, string lpString, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileString", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileString", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	private static extern uint WritePrivateProfileStringW(string lpAppName, string lpKeyName, string lpString, string lpFileName);
 	#endregion
 
