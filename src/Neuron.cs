@@ -50,8 +50,7 @@ public class Neuron : Synapse
         }
     }
     /// <summary>
-    /// Links the neuron to each given coordinate; coordinates mapping to the same key give one
-    /// link.
+    /// Links the neuron to each given coordinate; a repeated coordinate gives one link.
     /// </summary>
     public Neuron(Coordinate[] _links, uint _atype, double _alpha)
     {
@@ -78,7 +77,7 @@ public class Neuron : Synapse
         }
     }
     /// <summary>
-    /// Input neuron with one link stored under key "00". SetWeight only changes an existing key, so
+    /// Input neuron with one link stored under key "0,0". SetWeight only changes an existing key, so
     /// unless _x and _y both format to "0" the link keeps its random weight.
     /// </summary>
     public Neuron(uint _x, uint _y)
@@ -202,9 +201,9 @@ public class Neuron : Synapse
     }
     public void setInput(double _in, int _x, int _y)
     {
-        if (this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if (this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
-            this.synapse_links[_x.ToString() + _y.ToString()].@in = _in;
+            this.synapse_links[_x.ToString() + "," + _y.ToString()].@in = _in;
         }
     }
 

@@ -13,8 +13,8 @@ public class Perceptron : IDisposable
     public double TANH_ALFA = 0.5;
 
     /// <summary>
-    /// Neurons are keyed by the decimal layer index followed by the decimal position. For example,
-    /// layer 2 position 5 gives "25".
+    /// Neurons are keyed by the decimal layer index and the decimal position joined by a comma. For
+    /// example, layer 2 position 5 gives "2,5".
     /// </summary>
     private Dictionary<string, Elem> mpl;
 
@@ -146,7 +146,7 @@ public class Perceptron : IDisposable
                 }
             }
 
-            key = el.x.ToString() + el.y.ToString();
+            key = el.x.ToString() + "," + el.y.ToString();
             // A duplicate key makes Dictionary.Add throw. The element is then skipped with a
             // printed message, and the count is unchanged because the increment comes after the
             // Add.
@@ -178,8 +178,8 @@ public class Perceptron : IDisposable
     {
         
         // Returns false when no neuron is stored at that position.
-        if(mpl.ContainsKey(_x.ToString()+_y.ToString()))
-            return mpl[_x.ToString() + _y.ToString()].kernel.SetAttr(_attr, _param);
+        if(mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
+            return mpl[_x.ToString() + "," + _y.ToString()].kernel.SetAttr(_attr, _param);
 
         return false;
     }
@@ -187,8 +187,8 @@ public class Perceptron : IDisposable
     public double GetAttr(uint _x, uint _y, uint _attr)
     {
         
-        if(mpl.ContainsKey(_x.ToString()+_y.ToString()))
-            return mpl[_x.ToString() + _y.ToString()].kernel.GetAttr(_attr);
+        if(mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
+            return mpl[_x.ToString() + "," + _y.ToString()].kernel.GetAttr(_attr);
 
         // Returns 0 when the neuron is absent, which looks the same as a stored zero.
         return 0;
@@ -199,8 +199,8 @@ public class Perceptron : IDisposable
     //===============================================
     public void setThreshold(uint _x, uint _y, double _in)
     {
-        if (mpl.ContainsKey(_x.ToString()+_y.ToString()))
-            mpl[_x.ToString() + _y.ToString()].kernel.setThreshold(_in);
+        if (mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
+            mpl[_x.ToString() + "," + _y.ToString()].kernel.setThreshold(_in);
 
     }
     //===============================================
@@ -212,25 +212,25 @@ public class Perceptron : IDisposable
         // neuron.
         double rand;
 
-        if (mpl.ContainsKey(_x1.ToString()+_y1.ToString()))
+        if (mpl.ContainsKey(_x1.ToString() + "," + _y1.ToString()))
         {
-            if (!mpl[_x1.ToString() + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
+            if (!mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
             {
-                mpl[_x1.ToString() + _y1.ToString()].kernel.Add((int)_x2, (int)_y2);
+                mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Add((int)_x2, (int)_y2);
             }
 
-            rand = mpl[_x1.ToString() + _y1.ToString()].kernel.getRand();
-            mpl[_x1.ToString() + _y1.ToString()].kernel.SetWeight((int)_x2, (int)_y2, rand);
+            rand = mpl[_x1.ToString() + "," + _y1.ToString()].kernel.getRand();
+            mpl[_x1.ToString() + "," + _y1.ToString()].kernel.SetWeight((int)_x2, (int)_y2, rand);
         }
     }
     public void setWeight(uint _x1, uint _y1, uint _x2, uint _y2, double _in)
     {
         // This overload only changes an existing link and never creates one.
-        if (mpl.ContainsKey(_x1.ToString()+_y1.ToString()))
+        if (mpl.ContainsKey(_x1.ToString() + "," + _y1.ToString()))
         {
-            if (mpl[_x1.ToString() + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
+            if (mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
             {
-                mpl[_x1.ToString() + _y1.ToString()].kernel.SetWeight((int)_x2, (int)_y2, _in);
+                mpl[_x1.ToString() + "," + _y1.ToString()].kernel.SetWeight((int)_x2, (int)_y2, _in);
             }
         }
     }
@@ -239,8 +239,8 @@ public class Perceptron : IDisposable
     //===============================================
     public Elem getElem(int _x, int _y)
     {
-        if (mpl.ContainsKey(_x.ToString() + _y.ToString()))
-            return mpl[_x.ToString() + _y.ToString()];
+        if (mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
+            return mpl[_x.ToString() + "," + _y.ToString()];
         return null;
     }
     public int GetLCount()
@@ -272,7 +272,7 @@ public class Perceptron : IDisposable
     {
         Elem el = null;
 
-        if (!mpl.ContainsKey(_x.ToString() + _y.ToString()))
+        if (!mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
             el = new Elem();
 
@@ -309,7 +309,7 @@ public class Perceptron : IDisposable
 
             el.kernel.SetAttr(1, _ntype); // тип нейрона
 
-            mpl.Add(_x.ToString() + _y.ToString(), el);
+            mpl.Add(_x.ToString() + "," + _y.ToString(), el);
 
             // Counted only after a successful insert, so a rejected duplicate leaves the counts
             // unchanged.
@@ -329,7 +329,7 @@ public class Perceptron : IDisposable
     {
         Elem el = null;
 
-        if (!mpl.ContainsKey(_x.ToString() + _y.ToString()))
+        if (!mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
 
             if (_x >= ncount.Length)
@@ -351,7 +351,7 @@ public class Perceptron : IDisposable
 
             el.kernel = new Neuron(); ;
 
-            mpl.Add(_x.ToString() + _y.ToString(), el);
+            mpl.Add(_x.ToString() + "," + _y.ToString(), el);
 
             ncount[_x]++;
 
@@ -368,9 +368,9 @@ public class Perceptron : IDisposable
     /// </summary>
     public bool Del(uint _x, uint _y)
     {
-        if (mpl.ContainsKey(_x.ToString() + _y.ToString()))
+        if (mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
-            mpl.Remove(_x.ToString() + _y.ToString());
+            mpl.Remove(_x.ToString() + "," + _y.ToString());
 
             ncount[_x]--;
 
@@ -398,7 +398,7 @@ public class Perceptron : IDisposable
 
         foreach (KeyValuePair<string, Elem> item in mpl)
         {
-            if (item.Value.kernel.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+            if (item.Value.kernel.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
             {
                 crd = new Coordinate();
                 crd.x = (int)item.Value.x;
@@ -416,33 +416,33 @@ public class Perceptron : IDisposable
     /// </summary>
     public void AddLink(uint _x1, uint _y1, uint _x2, uint _y2, double _in)
     {
-        if (mpl.ContainsKey(_x1.ToString()+_y1.ToString()))
+        if (mpl.ContainsKey(_x1.ToString() + "," + _y1.ToString()))
         {
-            if (!mpl[_x1.ToString() + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
+            if (!mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
             {
-                mpl[_x1.ToString() + _y1.ToString()].kernel.Add((int)_x2, (int)_y2, _in);
+                mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Add((int)_x2, (int)_y2, _in);
             }
         }
     }
 
     public void AddLink(uint _x1, uint _y1, uint _x2, uint _y2)
     {
-        if (mpl.ContainsKey(_x1.ToString()+_y1.ToString()))
+        if (mpl.ContainsKey(_x1.ToString() + "," + _y1.ToString()))
         {
-            if (!mpl[_x1.ToString() + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
+            if (!mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
             {
-                mpl[_x1.ToString() + _y1.ToString()].kernel.Add((int)_x2, (int)_y2);
+                mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Add((int)_x2, (int)_y2);
             }
         }
     }
 
     public void DelLink(uint _x1, uint _y1, uint _x2, uint _y2)
     {
-        if (mpl.ContainsKey(_x1.ToString()+_y1.ToString()))
+        if (mpl.ContainsKey(_x1.ToString() + "," + _y1.ToString()))
         {
-            if (mpl[_x1.ToString() + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
+            if (mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Exist((int)_x2, (int)_y2))
             {
-                mpl[_x1.ToString() + _y1.ToString()].kernel.Del((int)_x2, (int)_y2);
+                mpl[_x1.ToString() + "," + _y1.ToString()].kernel.Del((int)_x2, (int)_y2);
             }
         }
     }
@@ -459,14 +459,14 @@ public class Perceptron : IDisposable
         string key2 = null;
         List<SynapseWeight> list = null;
 
-        key = s.ToString() + t.ToString();
+        key = s.ToString() + "," + t.ToString();
 
         list = mpl[key].kernel.getSynapses();
 
         foreach (SynapseWeight item in list)
         {
             sw = item;
-            key2 = sw.x.ToString() + sw.y.ToString();
+            key2 = sw.x.ToString() + "," + sw.y.ToString();
             mpl[key].kernel.setInput(mpl[key2].kernel.getOutput(),sw.x,sw.y);
         }
         mpl[key].kernel.Run();
@@ -481,7 +481,7 @@ public class Perceptron : IDisposable
         double[] lst = null;
 
         // Input neuron: the value goes into the placeholder link at (0,0).
-        key = t.ToString() + x.ToString();
+        key = t.ToString() + "," + x.ToString();
 
         lst = new double[1];
         lst[0] = s;
@@ -506,7 +506,7 @@ public class Perceptron : IDisposable
 
         for (int n = 0; n < ncount[ncount.Length - 1]; n++)
         {
-            key = (ncount.Length - 1).ToString() + n.ToString();
+            key = (ncount.Length - 1).ToString() + "," + n.ToString();
             ret[n] = mpl[key].kernel.getOutput();
         }
 

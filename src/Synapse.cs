@@ -17,8 +17,7 @@ public class SynapseWeight
 public class Synapse : IDisposable
 {
     /// <summary>
-    /// Keys are x and y decimal strings joined with no separator, so distinct pairs can share a
-    /// key: (1,23) and (12,3) both give "123".
+    /// Keys are x and y decimal strings joined by a comma: (1,23) gives "1,23".
     /// </summary>
     public Dictionary<String, SynapseWeight> synapse_links;
 
@@ -43,11 +42,11 @@ public class Synapse : IDisposable
         System.Threading.Thread.Sleep(50);
         random = new System.Random();
         
-        if(this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if(this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
             // Only an existing link is reseeded; the result reports whether the key was found, and
             // a new weight falls in [0, 1).
-            this.synapse_links[_x.ToString() + _y.ToString()].weight = random.NextDouble();
+            this.synapse_links[_x.ToString() + "," + _y.ToString()].weight = random.NextDouble();
 
             return true;
         }
@@ -58,23 +57,23 @@ public class Synapse : IDisposable
     }
     public void SetWeight(int _x, int _y, double _in)
     {
-        if (this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if (this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
-            this.synapse_links[_x.ToString() + _y.ToString()].weight = _in;
+            this.synapse_links[_x.ToString() + "," + _y.ToString()].weight = _in;
         }
     }
     public void Del(int _x, int _y)
     {
-        if (this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if (this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
-            this.synapse_links.Remove(_x.ToString() + _y.ToString());
+            this.synapse_links.Remove(_x.ToString() + "," + _y.ToString());
         }
     }
     public void Add(int _x, int _y, double _in)
     {
         SynapseWeight link_neuron = null;
 
-        if(!this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if(!this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
             link_neuron = new SynapseWeight();
 
@@ -84,14 +83,14 @@ public class Synapse : IDisposable
             link_neuron.weight = _in;
 
             // Duplicate keys are ignored, so the first weight added for a key stays.
-            this.synapse_links.Add(_x.ToString() + _y.ToString(), link_neuron);
+            this.synapse_links.Add(_x.ToString() + "," + _y.ToString(), link_neuron);
         }
     }
     public void Add(int _x, int _y)
     {
         SynapseWeight link_neuron = null;
 
-        if (!this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if (!this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
             link_neuron = new SynapseWeight();
 
@@ -102,7 +101,7 @@ public class Synapse : IDisposable
             // getRand.
             link_neuron.weight = this.getRand();
 
-            this.synapse_links.Add(_x.ToString() + _y.ToString(), link_neuron);
+            this.synapse_links.Add(_x.ToString() + "," + _y.ToString(), link_neuron);
         }
     }
 
@@ -120,7 +119,7 @@ public class Synapse : IDisposable
 
     public bool Exist(int _x, int _y)
     {
-        if(this.synapse_links.ContainsKey(_x.ToString() + _y.ToString()))
+        if(this.synapse_links.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
             return true;
         }

@@ -92,6 +92,11 @@ public class PerceptronTests
         net.DelLink(2, 0, 0, 1);
         Assert.Null(Weight(net, 2, 0, 0, 1));
         Assert.Equal(new[] { "1,0", "1,1" }, net.GetLinks(0, 1).Select(c => c.x + "," + c.y).OrderBy(s => s));
+
+        net.AddLink(2, 0, 1, 23, 0.1);
+        net.AddLink(2, 0, 12, 3, 0.2);
+        Assert.Equal(0.1, Weight(net, 2, 0, 1, 23));
+        Assert.Equal(0.2, Weight(net, 2, 0, 12, 3));
     }
 
     [Fact]
@@ -118,6 +123,10 @@ public class PerceptronTests
 
         net.Run(new[] { 0.4, 0.8, 0.1 });
         Assert.Equal(2, net.GetOutput().Length);
+
+        Perceptron deep = new Perceptron();
+        Assert.True(deep.Add(1, 11, Neuron.NHiden, 2));
+        Assert.True(deep.Add(11, 1, Neuron.NHiden, 2));
     }
 
     [Fact]
