@@ -363,16 +363,46 @@ public class Perceptron : IDisposable
     }
 
     /// <summary>
-    /// Only this neuron is removed. Links in other neurons that point to it stay, and other
-    /// positions are not renumbered.
+    /// Links in other layers' neurons that point to this neuron go with it, and the later positions
+    /// of its layer move down by one, so Run and GetOutput find positions 0..count-1. The input
+    /// neurons' placeholder link (0,0) stays.
     /// </summary>
     public bool Del(uint _x, uint _y)
     {
+        Elem el = null;
+        SynapseWeight sw = null;
+
         if (mpl.ContainsKey(_x.ToString() + "," + _y.ToString()))
         {
             mpl.Remove(_x.ToString() + "," + _y.ToString());
 
             ncount[_x]--;
+
+            foreach (Elem item in mpl.Values)
+            {
+                if (item.x != 0)
+                {
+                    item.kernel.Del((int)_x, (int)_y);
+                }
+            }
+
+            for (uint n = _y + 1; mpl.ContainsKey(_x.ToString() + "," + n.ToString()); n++)
+            {
+                el = mpl[_x.ToString() + "," + n.ToString()];
+                mpl.Remove(_x.ToString() + "," + n.ToString());
+                el.y = n - 1;
+                mpl.Add(_x.ToString() + "," + el.y.ToString(), el);
+
+                foreach (Elem item in mpl.Values)
+                {
+                    if (item.x != 0 && item.kernel.Exist((int)_x, (int)n))
+                    {
+                        sw = item.kernel.synapse_links[_x.ToString() + "," + n.ToString()];
+                        item.kernel.Del((int)_x, (int)n);
+                        item.kernel.Add((int)_x, (int)el.y, sw.weight);
+                    }
+                }
+            }
 
             return true;
         }

@@ -124,6 +124,12 @@ public class PerceptronTests
         net.Run(new[] { 0.4, 0.8, 0.1 });
         Assert.Equal(2, net.GetOutput().Length);
 
+        // Links to a deleted neuron go with it, and the later positions of its layer move down.
+        Perceptron small = Net221();
+        Func<double, double> sigm = x => 1 / (1 + Math.Exp(-small.SIGM_ALFA * x));
+        Assert.True(small.Del(1, 0));
+        Assert.Equal(sigm(-1.0 * sigm(1.0 * 0.4 + 0.75 * 0.8 + 0.2) - 0.3), Output(small, 0.4, 0.8), 12);
+
         Perceptron deep = new Perceptron();
         Assert.True(deep.Add(1, 11, Neuron.NHiden, 2));
         Assert.True(deep.Add(11, 1, Neuron.NHiden, 2));
