@@ -363,9 +363,9 @@ public class Perceptron : IDisposable
     }
 
     /// <summary>
-    /// Links in other layers' neurons that point to this neuron go with it, and the later positions
-    /// of its layer move down by one, so Run and GetOutput find positions 0..count-1. The input
-    /// neurons' placeholder link (0,0) stays.
+    /// Links that point to this neuron go with it, and the later positions of its layer move down
+    /// by one, so Run and GetOutput find positions 0..count-1. The input neurons keep their
+    /// placeholder link (0,0).
     /// </summary>
     public bool Del(uint _x, uint _y)
     {
