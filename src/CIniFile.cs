@@ -19,22 +19,22 @@ internal class CIniFile : IDisposable
 	//
 
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileString", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileString", CharSet = CharSet.Unicode)]
 	private static extern uint GetPrivateProfileStringW(string lpAppName, string lpKeyName, string lpDefault, string lpReturnedString, uint nSize, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSection", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSection", CharSet = CharSet.Unicode)]
 	private static extern uint GetPrivateProfileSectionW(string lpAppName, string lpReturnedString, uint nSize, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSectionNames", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileSectionNames", CharSet = CharSet.Unicode)]
 	private static extern uint GetPrivateProfileSectionNamesW(string lpReturnedString, uint nSize, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileInt", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileInt", CharSet = CharSet.Unicode)]
 	private static extern uint GetPrivateProfileIntW(string lpAppName, string lpKeyName, int nDefault, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileSection", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileSection", CharSet = CharSet.Unicode)]
 	private static extern uint WritePrivateProfileSectionW(string lpAppName, string lpString, string lpFileName);
 
-	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileString", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	[DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileString", CharSet = CharSet.Unicode)]
 	private static extern uint WritePrivateProfileStringW(string lpAppName, string lpKeyName, string lpString, string lpFileName);
 	#endregion
 
@@ -49,9 +49,9 @@ internal class CIniFile : IDisposable
 	}
 
 
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool dsp)
+	protected virtual void Dispose(bool disposing)
 	{
-		if (dsp)
+		if (disposing)
 		{
 			// free managed resources
 		}
@@ -194,7 +194,6 @@ internal class CIniFile : IDisposable
 	/// </summary>
 	/// <param name="s">проверяемая строка</param>
 	/// <returns></returns>
-	[return: MarshalAs(UnmanagedType.U1)]
 	private static bool Exist(string s)
 	{
 		Match match = null;

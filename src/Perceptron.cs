@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 //---------------------------------
 // Начальная версия 4 февраля 2020
@@ -545,7 +544,7 @@ public class Perceptron : IDisposable
     //=============================== PUBLIC =======================================
 
     #region Члены интерфейса IDisposable
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         // Nothing unmanaged is held; disposing only clears managed references.
         if (disposing)
