@@ -85,7 +85,7 @@ public class Neuron : Synapse
         bool completed = false;
         try
         {
-            this.atype = 0;
+            this.atype = Neuron.Null;
             this.output = 0;
             this.ntype = Neuron.NInput;
             this.Add(0, 0);
@@ -106,7 +106,7 @@ public class Neuron : Synapse
         bool completed = false;
         try
         {
-            this.atype = 0;
+            this.atype = Neuron.Null;
             this.output = 0;
             this.ntype = Neuron.NInput;
             this.setThreshold(0);
@@ -136,10 +136,10 @@ public class Neuron : Synapse
         {
             switch ((uint)_param)
             {
-                case (uint)0x0: this.atype = Neuron.Null; break;
-                case (uint)0x1: this.atype = Neuron.TH; break;
-                case (uint)0x2: this.atype = Neuron.SIGM; break;
-                case (uint)0x3: this.atype = Neuron.EXP; break;
+                case 0: this.atype = Neuron.Null; break;
+                case 1: this.atype = Neuron.TH; break;
+                case 2: this.atype = Neuron.SIGM; break;
+                case 3: this.atype = Neuron.EXP; break;
                 default: { return false; }
             }
             return true;

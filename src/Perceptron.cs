@@ -27,8 +27,8 @@ public class Perceptron : IDisposable
     public Perceptron(int[] _ncount)
     {
         // Layers must be built in order, because Add sizes each new neuron from the count of the
-        // previous layer. Layer 0 gets plain input neurons, the last layer type 3 and the others
-        // type 2, all with activation code 2.
+        // previous layer. Layer 0 gets plain input neurons, the last layer NOutput and the others
+        // NHiden, all with the SIGM activation.
         mpl = new Dictionary<string, Elem>();
         ncount = new int[0];
 
@@ -48,11 +48,11 @@ public class Perceptron : IDisposable
                 }
                 else if (l == _ncount.Length - 1)
                 {
-                    Add((uint)l, (uint)n, 3, 2);
+                    Add((uint)l, (uint)n, Neuron.NOutput, Neuron.SIGM);
                 }
                 else
                 {
-                    Add((uint)l, (uint)n, 2, 2);
+                    Add((uint)l, (uint)n, Neuron.NHiden, Neuron.SIGM);
                 }
             }
         }
@@ -169,7 +169,7 @@ public class Perceptron : IDisposable
     {
         foreach (KeyValuePair<string, Elem> item in mpl)
         {
-           item.Value.kernel.SetAttr(0, _func);
+           item.Value.kernel.SetAttr(Neuron.ATTR_ATYPE, _func);
         }
     }
 
@@ -291,22 +291,22 @@ public class Perceptron : IDisposable
                 }
             }
 
-            // Code 2 uses SIGM_ALFA and codes 1 and 3 use TANH_ALFA. The double is passed by
+            // SIGM uses SIGM_ALFA, and TH and EXP use TANH_ALFA. The double is passed by
             // value, so changing the fields later does not affect neurons already built.
-            if (_atype == 2)
+            if (_atype == Neuron.SIGM)
             {
-                el.kernel = new Neuron(_x - 1, (uint)ncount[_x - 1], 2, SIGM_ALFA);
+                el.kernel = new Neuron(_x - 1, (uint)ncount[_x - 1], Neuron.SIGM, SIGM_ALFA);
             }
-            else if (_atype == 1)
+            else if (_atype == Neuron.TH)
             {
-                el.kernel = new Neuron(_x - 1, (uint)ncount[_x - 1], 1, TANH_ALFA);
+                el.kernel = new Neuron(_x - 1, (uint)ncount[_x - 1], Neuron.TH, TANH_ALFA);
             }
-            else if (_atype == 3)
+            else if (_atype == Neuron.EXP)
             {
-                el.kernel = new Neuron(_x - 1, (uint)ncount[_x - 1], 3, TANH_ALFA);
+                el.kernel = new Neuron(_x - 1, (uint)ncount[_x - 1], Neuron.EXP, TANH_ALFA);
             }
 
-            el.kernel.SetAttr(1, _ntype); // тип нейрона
+            el.kernel.SetAttr(Neuron.ATTR_NTYPE, _ntype); // тип нейрона
 
             mpl.Add(_x.ToString() + "," + _y.ToString(), el);
 
