@@ -119,10 +119,6 @@ internal class CIniFile : IDisposable
 
         List<string> list = null;
 
-		returnedString = null;
-        list = null;
-
-		//Do While {...} Loop
 		attempt = 0;
 		// The buffer grows by 255 chars on each attempt: 255, then 510, then 765. A return of size
 		// minus 2 or more means the list was cut short, so the call is retried.

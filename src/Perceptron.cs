@@ -121,8 +121,6 @@ public class Perceptron : IDisposable
     {
         Elem el = null;
 
-        Exception S = null;
-
         string key = null;
 
         // Replaces the whole network. A layer index past the current length grows ncount, and
@@ -156,8 +154,7 @@ public class Perceptron : IDisposable
             }
             catch (Exception e)
             {
-                S = e;
-                Console.WriteLine("Exception Des:\n   {0}", S.Message);
+                Console.WriteLine("Exception Des:\n   {0}", e.Message);
             }
         }
     }
@@ -348,7 +345,7 @@ public class Perceptron : IDisposable
             el.x = _x;
             el.y = _y;
 
-            el.kernel = new Neuron(); ;
+            el.kernel = new Neuron();
 
             mpl.Add(_x.ToString() + "," + _y.ToString(), el);
 
@@ -419,7 +416,6 @@ public class Perceptron : IDisposable
         Coordinate crd;
 
         List<Coordinate> list = null;
-        crd = null;
 
         
 
@@ -507,13 +503,10 @@ public class Perceptron : IDisposable
     public void CalcNeuron(double s, int t, int x)
     {
         string key = null;
-        double[] lst = null;
 
         // Input neuron: the value goes into the placeholder link at (0,0).
         key = t.ToString() + "," + x.ToString();
 
-        lst = new double[1];
-        lst[0] = s;
         mpl[key].kernel.setInput(s, 0, 0);
 
         mpl[key].kernel.Run();

@@ -135,7 +135,6 @@ public class Synapse : IDisposable
         SynapseWeight link_neuron = null;
         List<SynapseWeight> listlink_neuron = null;
 
-        link_neuron = null;
         listlink_neuron = new List<SynapseWeight>();
 
         foreach (KeyValuePair<String, SynapseWeight> item in this.synapse_links)
